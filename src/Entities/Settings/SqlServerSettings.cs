@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using DalnoVan.Reflection.Serialization;
+
+namespace DalnoVan.Entities.Settings
+{
+    [Serializable]
+    public class SqlServerSettings
+    {
+        [MemberStorage(SecurityKey = "YOUR-SETTINGS-SECURITY-KEY")]
+        public string SqlServer;
+
+        [MemberStorage(SecurityKey = "YOUR-SETTINGS-SECURITY-KEY")]
+        public string SqlUser;
+
+        [MemberStorage(SecurityKey = "YOUR-SETTINGS-SECURITY-KEY")]
+        public string SqlPassword;
+
+        public bool UseIntegratedSecurity;
+
+        /// <summary>
+        /// Part after the last backslash, so "HOST\SQLEXPRESS" gives "SQLEXPRESS"; no backslash
+        /// gives "MSSQLSERVER"; null SqlServer gives null.
+        /// </summary>
+        public string ServerName
+        {
+            get
+            {
+                string rs = null;
+                if (SqlServer != null)
+                {
+                    List<string> tempNames = new List<string>(SqlServer.Split(new char[] { '\\' }));
+                    if (tempNames.Count > 1)
+                    {
+                        rs = tempNames.FindLast(delegate(string str) { return true; });
+                    }
+                    else
+                    {
+                        rs = "MSSQLSERVER";
+                    }
+                }
+                return rs;
+            }
+        }
+
+        public string Hostname
+        {
+            get
+            {
+                // Needs SqlServer set. Matching ignores case, so "HOST\mssqlserver" also yields
+                // the local machine name.
+                if (ServerName.ToUpper().Equals("MSSQLSERVER"))
+                {
+                    return System.Environment.MachineName;
+                }
+                return SqlServer;
+            }
+        }
+
+        public bool IsChecked;
+
+        [MemberStorage(false)]
+        public SqlServerType Type;
+
+        /// <summary>
+        /// The parameterless constructor marks the entry Removed; the string one marks it Added.
+        /// </summary>
+        public SqlServerSettings()
+        {
+            Type = SqlServerType.Removed;
+        }
+
+        public SqlServerSettings(string sqlServer)
+        {
+            SqlServer = sqlServer;
+            SqlUser = String.Empty;
+            SqlPassword = String.Empty;
+            Type = SqlServerType.Added;
+            IsChecked = false;
+            UseIntegratedSecurity = false;
+        }
+    }
+}
