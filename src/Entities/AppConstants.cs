@@ -1,6 +1,5 @@
 using System;
 using DalnoVan.Resources;
-using DalnoVan.Resources.Utils;
 
 using DalnoVan.Utils;
 using System.Threading;

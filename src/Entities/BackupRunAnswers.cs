@@ -1,5 +1,3 @@
-using DalnoVan.Entities.VREngine;
-
 namespace DalnoVan.Entities
 {
     /// <summary>

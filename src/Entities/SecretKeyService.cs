@@ -3,7 +3,6 @@ using System.Security.Cryptography;
 using Microsoft.Web.Services2.Security.X509;
 using System.Text.RegularExpressions;
 using DalnoVan.Logging;
-using DalnoVan.Logging.LoggingService;
 using System.Text;
 using DalnoVan.service.Backup2008;
 using DalnoVan.WebService.BAService;
@@ -12,7 +11,6 @@ using System.Net;
 using DalnoVan.Resources.Constants.Language;
 using DalnoVan.Utils.System;
 using DalnoVan.Known.Objects;
-using DalnoVan.Utils.Common;
 
 namespace DalnoVan.Entities
 {

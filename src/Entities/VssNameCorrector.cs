@@ -32,7 +32,7 @@ namespace DalnoVan.Entities
                     if (map.ContainsKey(disk))
                     {
                         string _disk = map[disk].ToString();
-                        fixedName = fixedName.Replace(disk, _disk);
+                        fixedName = _disk + fixedName.Substring(disk.Length);
                     }
                     else
                     {

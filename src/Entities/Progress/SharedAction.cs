@@ -1,6 +1,5 @@
 using System;
 using DalnoVan.Reflection.Serialization;
-using DalnoVan.Entities.VREngine;
 using DalnoVan.Entities.Logging.Groups;
 
 namespace DalnoVan.Entities.Progress

@@ -9,7 +9,6 @@ using DalnoVan.Reflection.Serialization;
 using DalnoVan.Reflection.Serialization.Specific;
 using DalnoVan.Resources.Constants.Language;
 using DalnoVan.Utils;
-using DalnoVan.Utils.Common;
 using DalnoVan.Utils.IO;
 using DalnoVan.Reflection.Settings;
 

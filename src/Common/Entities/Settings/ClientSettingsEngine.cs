@@ -8,8 +8,6 @@ using DalnoVan.service.Backup2008;
 using DalnoVan.Service.Communication;
 using DalnoVan.Utils.IO;
 using DalnoVan.Utils.System;
-using DalnoVan.Utils.E3;
-using DalnoVan.Utils.Common;
 using DalnoVan.Utils;
 using Microsoft.Win32;
 using DalnoVan.Resources.Constants.Language;

@@ -7,7 +7,6 @@ using System.Security.Principal;
 using System.Xml;
 using System.Xml.Serialization;
 
-using DalnoVan.Common.Entities.WebAccount;
 
 using DalnoVan.Entities;
 using DalnoVan.Entities.Settings;
@@ -21,15 +20,12 @@ using DalnoVan.Logging;
 using DalnoVan.Reflection;
 using DalnoVan.Reflection.Serialization;
 using DalnoVan.Reflection.Serialization.Specific;
-using DalnoVan.Reflection.Serialization.Storages;
-using DalnoVan.Reflection.Serialization.Storages.Specific;
 using DalnoVan.Reflection.Settings;
 
 using DalnoVan.Resources;
 using DalnoVan.Resources.Constants.Language;
 
 using DalnoVan.Utils;
-using DalnoVan.Utils.ConfigurationProvider;
 using DalnoVan.Utils.IO;
 
 using DalnoVan.WebService.BAService;

@@ -1,0 +1,18 @@
+using System;
+
+namespace DalnoVan.Known.Objects.Framework
+{
+    /// <summary>
+    /// One shared instance of T, made on first use through T's private parameterless constructor.
+    /// </summary>
+    public abstract class Singleton<T> where T : class
+    {
+        private static readonly Lazy<T> instance =
+            new Lazy<T>(() => (T)Activator.CreateInstance(typeof(T), true));
+
+        public static T Instance
+        {
+            get { return instance.Value; }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace DalnoVan.Logging
+{
+    public enum LogType
+    {
+        Error,
+        Security,
+    }
+}
