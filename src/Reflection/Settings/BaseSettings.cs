@@ -122,7 +122,6 @@ namespace DalnoVan.Reflection.Settings
             var stored = new List<MemberInfo>();
             if ((members & ReflectingMembers.Fields) != 0)
                 stored.AddRange(type.GetFields(flags).Where(f =>
-                    !f.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false) &&
                     !typeof(Delegate).IsAssignableFrom(f.FieldType) &&
                     IsStored(f) &&
                     !properties.Any(p => string.Equals(p.Name, f.Name, StringComparison.OrdinalIgnoreCase))));
