@@ -153,13 +153,15 @@ namespace DalnoVan.Entities
         internal static byte[] CertificateHashKey(string key)
         {
             System.Security.Cryptography.RSAParameters parms = Certificate.PublicKey.ExportParameters(false);
-            System.Security.Cryptography.RSACryptoServiceProvider rsaKey = new System.Security.Cryptography.RSACryptoServiceProvider();
-            rsaKey.ImportParameters(parms);
+            using (System.Security.Cryptography.RSACryptoServiceProvider rsaKey = new System.Security.Cryptography.RSACryptoServiceProvider())
+            {
+                rsaKey.ImportParameters(parms);
 
-            byte[] secretKeyBytes = System.Text.Encoding.ASCII.GetBytes(key);
-            byte[] result = rsaKey.Encrypt(secretKeyBytes, false);
+                byte[] secretKeyBytes = System.Text.Encoding.ASCII.GetBytes(key);
+                byte[] result = rsaKey.Encrypt(secretKeyBytes, false);
 
-            return result;
+                return result;
+            }
         }
 
 

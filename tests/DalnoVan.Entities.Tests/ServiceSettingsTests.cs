@@ -36,13 +36,12 @@ namespace DalnoVan.Entities.Tests
         [Fact]
         public void SettingsAreSavedAndLoadedBackWithSecretsEncrypted()
         {
-            var eventLog = TestSupport.NewFolder();
-            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + eventLog);
             TestSupport.StartOn(folder);
             engine.Load();
             Assert.True(engine.Settings.UseDefaultSettings);
-            Assert.Contains("Error loading application settings",
-                File.ReadAllText(Directory.GetFiles(eventLog, "*.log", SearchOption.AllDirectories)[0]));
+            Assert.Equal(folder + @"\Temp\0", engine.Settings.TempDirectoryPath);
+            Assert.Contains(engine.Settings.DefaultFilters, f => f.Content == @"Cookies\");
+            Assert.NotEmpty(engine.Settings.Exchange2007AdminAccount);
 
             var settings = engine.Settings;
             settings.Account.UserName = "alice";
@@ -123,11 +122,15 @@ namespace DalnoVan.Entities.Tests
         [Fact]
         public void UnreadableFileFallsBackToDefaults()
         {
-            File.WriteAllText(Path.Combine(folder, "ServiceSettings.xml"), "<DalnoVan><Other /></DalnoVan>");
+            var eventLog = TestSupport.NewFolder();
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + eventLog);
+            File.WriteAllText(Path.Combine(folder, "ServiceSettings.xml"), "<DalnoVan><Settings>");
             TestSupport.StartOn(folder);
             engine.Load();
             Assert.True(engine.Settings.UseDefaultSettings);
             Assert.Equal(5, engine.Settings.ShowTasksOnHomePage);
+            Assert.Contains("Error loading application settings",
+                File.ReadAllText(Directory.GetFiles(eventLog, "*.log", SearchOption.AllDirectories)[0]));
 
             Assert.Throws<ApplicationException>(() => new ServiceSettings(Path.Combine(folder, "missing")));
         }
@@ -183,7 +186,7 @@ namespace DalnoVan.Entities.Tests
 
             var plain = new SqlServerSettings("HOST");
             Assert.Equal("MSSQLSERVER", plain.ServerName);
-            Assert.Equal(Environment.MachineName, plain.Hostname);
+            Assert.Equal("HOST", plain.Hostname);
         }
 
         [Fact]

@@ -40,7 +40,7 @@ namespace DalnoVan.Entities.Progress
                     return true;
                 return false;
             }
-            return left.Equals(right);
+            return left.Equals((object)right);
         }
 
         public static bool operator !=(ProgressText left, ProgressText right)

@@ -47,11 +47,11 @@ namespace DalnoVan.Entities.Settings
         {
             get
             {
-                // Needs SqlServer set. Matching ignores case, so "HOST\mssqlserver" also yields
-                // the local machine name.
+                // Needs SqlServer set. A default instance gives the host part; matching ignores
+                // case, so "HOST\mssqlserver" also yields "HOST".
                 if (ServerName.ToUpper().Equals("MSSQLSERVER"))
                 {
-                    return System.Environment.MachineName;
+                    return SqlServer.Split('\\')[0];
                 }
                 return SqlServer;
             }

@@ -89,7 +89,7 @@ namespace DalnoVan.Common.Entities.Settings
                 && minimumSize == other.minimumSize
                 && maximumSize == other.maximumSize
                 && enabled == other.enabled
-                && CompareHelper.AreEqual(parsedExtensions, other.parsedExtensions);
+                && CompareHelper.AreEqual(GetExtensionsBlackList(), other.GetExtensionsBlackList());
         }
 
         #endregion

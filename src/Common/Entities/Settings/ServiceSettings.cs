@@ -737,7 +737,11 @@ namespace DalnoVan.Common.Entities.Settings
           file = new XmlDocument();
           // XmlResolver is null so the settings file cannot pull in external entities or DTDs.
           file.XmlResolver = null;
-          file.Load(FilePathProvider.ServiceSettingsFilePath);
+          // On a first run there is no file yet: the document stays empty and the defaults hold.
+          if (File.Exists(FilePathProvider.ServiceSettingsFilePath))
+            file.Load(FilePathProvider.ServiceSettingsFilePath);
+          else
+            UseDefaultSettings = true;
         }
         finally
         {
@@ -764,14 +768,14 @@ namespace DalnoVan.Common.Entities.Settings
 
         // When the stored value is missing or one character long, domain controller status is
         // detected by whether dcdiag.exe can be started. Any start failure means false. The
-        // started process is not waited on or disposed.
+        // started process is not waited on; its handle is released at once.
         if (isDomainController == null || isDomainController.InnerText.Length <= 1)
           try
           {
             var procInfo = new ProcessStartInfo("dcdiag.exe");
             procInfo.Arguments = "/?";
             procInfo.WindowStyle = ProcessWindowStyle.Hidden;
-            Process.Start(procInfo);
+            Process.Start(procInfo)?.Dispose();
             IsDomainController = true;
           }
           catch
@@ -867,7 +871,9 @@ namespace DalnoVan.Common.Entities.Settings
 
     private void SetExchangeIdentity()
     {
-      var activeIdentity = WindowsIdentity.GetCurrent().Name;
+      string activeIdentity;
+      using (var identity = WindowsIdentity.GetCurrent())
+        activeIdentity = identity.Name;
       var idx = activeIdentity.IndexOf(@"\");
       if (idx > -1)
         activeIdentity = activeIdentity.Substring(idx + 1);
