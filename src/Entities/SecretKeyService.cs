@@ -59,8 +59,8 @@ namespace DalnoVan.Entities
             string secretKey = string.Empty;
             if (!String.IsNullOrEmpty(name))
             {
-                byte[] sa = Encoding.ASCII.GetBytes("SALT_PLACEHOLDER");
-                PasswordDeriveBytes deriv = new PasswordDeriveBytes(name.ToLower(), sa, "MD5", 2);
+                byte[] salt = Encoding.ASCII.GetBytes("SALT_PLACEHOLDER");
+                PasswordDeriveBytes deriv = new PasswordDeriveBytes(name.ToLower(), salt, "MD5", 2);
                 byte[] resultBytes = deriv.GetBytes(bytes);
 
                 byte[] resultStore;
@@ -197,8 +197,8 @@ namespace DalnoVan.Entities
         {
             try
             {
-                byte[] nohash = System.Text.Encoding.ASCII.GetBytes("SALT_PLACEHOLDER");
-                string hash = SimpleHash.ComputeHash(secretKey, "SHA1", nohash);
+                byte[] salt = System.Text.Encoding.ASCII.GetBytes("SALT_PLACEHOLDER");
+                string hash = SimpleHash.ComputeHash(secretKey, "SHA1", salt);
                 byte[] hashbytes = System.Text.Encoding.ASCII.GetBytes(hash);
 
 
@@ -220,15 +220,15 @@ namespace DalnoVan.Entities
                     return SecretKeyStorageResult.KeyStoredPreviously;
                 }
             }
-            catch (System.Web.Services.Protocols.SoapException sex)
+            catch (System.Web.Services.Protocols.SoapException soapEx)
             {
                 int eBase, eSub;
-                ParseSoapException(sex, out eBase, out eSub);
+                ParseSoapException(soapEx, out eBase, out eSub);
                 if ((eBase == 11) && (eSub == 904))
                 {
                     return SecretKeyStorageResult.KeyNotStored;
                 }
-                EventLogWriter.WriteError(ResourceStrings.GetString("SECRET_KEY_STORE_FAILED"), sex, LogAction.Security, LogType.Security);
+                EventLogWriter.WriteError(ResourceStrings.GetString("SECRET_KEY_STORE_FAILED"), soapEx, LogAction.Security, LogType.Security);
                 throw;
             }
             catch (WebException webEx)
@@ -259,8 +259,8 @@ namespace DalnoVan.Entities
 
         public static byte[] GetKeyData(string secretKey)
         {
-            byte[] nohash = System.Text.Encoding.ASCII.GetBytes("SALT_PLACEHOLDER");
-            string hash = SimpleHash.ComputeHash(secretKey, "SHA1", nohash);
+            byte[] salt = System.Text.Encoding.ASCII.GetBytes("SALT_PLACEHOLDER");
+            string hash = SimpleHash.ComputeHash(secretKey, "SHA1", salt);
             return System.Text.Encoding.ASCII.GetBytes(hash);
         }
     }

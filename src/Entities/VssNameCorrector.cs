@@ -31,8 +31,8 @@ namespace DalnoVan.Entities
 
                     if (map.ContainsKey(disk))
                     {
-                        string _disk = map[disk].ToString();
-                        fixedName = _disk + fixedName.Substring(disk.Length);
+                        string systemVolume = map[disk].ToString();
+                        fixedName = systemVolume + fixedName.Substring(disk.Length);
                     }
                     else
                     {

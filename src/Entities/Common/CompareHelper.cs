@@ -4,7 +4,7 @@ namespace DalnoVan.Entities.Common
 {
     public static class CompareHelper
     {
-        public static bool AreEqual<Type>(Type[] array1, Type[] array2)
+        public static bool AreEqual<T>(T[] array1, T[] array2)
         {
             if (ReferenceEquals(array1, array2))
                 return true;

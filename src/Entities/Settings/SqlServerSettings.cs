@@ -26,20 +26,20 @@ namespace DalnoVan.Entities.Settings
         {
             get
             {
-                string rs = null;
+                string serverName = null;
                 if (SqlServer != null)
                 {
                     List<string> tempNames = new List<string>(SqlServer.Split(new char[] { '\\' }));
                     if (tempNames.Count > 1)
                     {
-                        rs = tempNames.FindLast(delegate(string str) { return true; });
+                        serverName = tempNames.FindLast(delegate(string str) { return true; });
                     }
                     else
                     {
-                        rs = "MSSQLSERVER";
+                        serverName = "MSSQLSERVER";
                     }
                 }
-                return rs;
+                return serverName;
             }
         }
 

@@ -37,10 +37,10 @@ namespace DalnoVan.Common.Entities.Settings
             {
                 if (!String.IsNullOrEmpty(extensions))
                 {
-                    string[] rs = extensions.Split(new char[] { ',', ';' });
-                    for (int i = 0; i < rs.Length; i++)
-                        rs[i] = rs[i].ToUpper().Trim();
-                    parsedExtensions = rs;
+                    string[] blackList = extensions.Split(new char[] { ',', ';' });
+                    for (int i = 0; i < blackList.Length; i++)
+                        blackList[i] = blackList[i].ToUpper().Trim();
+                    parsedExtensions = blackList;
                 }
                 else
                 {

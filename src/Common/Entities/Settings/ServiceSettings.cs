@@ -90,7 +90,7 @@ namespace DalnoVan.Common.Entities.Settings
       /// The "//" prefix matches the element at any depth, so the first node with this name
       /// anywhere in the file wins.
       /// </summary>
-      public const string SendBAckupStatusReportNode = @"//SendBackupStatusReport";
+      public const string SendBackupStatusReportNode = @"//SendBackupStatusReport";
       public const string SendRestoreStatusReportNode = @"//SendRestoreStatusReport";
       public const string DiagnosticsNode = @"//Diagnostics";
       public const string SQLPasswordNode = @"//SQLPassword";
@@ -752,8 +752,8 @@ namespace DalnoVan.Common.Entities.Settings
 
         // TryParse writes false into the field when the text is not a bool, so a malformed node
         // turns the report off rather than keeping the default true.
-        if (file.SelectSingleNode(ClassConstants.SendBAckupStatusReportNode) != null)
-          bool.TryParse(file.SelectSingleNode(ClassConstants.SendBAckupStatusReportNode).InnerText,
+        if (file.SelectSingleNode(ClassConstants.SendBackupStatusReportNode) != null)
+          bool.TryParse(file.SelectSingleNode(ClassConstants.SendBackupStatusReportNode).InnerText,
                  out SendBackupStatusReport);
 
         if (file.SelectSingleNode(ClassConstants.SendRestoreStatusReportNode) != null)
