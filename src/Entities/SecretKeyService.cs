@@ -63,9 +63,7 @@ namespace DalnoVan.Entities
                 PasswordDeriveBytes deriv = new PasswordDeriveBytes(name.ToLower(), salt, "MD5", 2);
                 byte[] resultBytes = deriv.GetBytes(bytes);
 
-                byte[] resultStore;
-                byte[] b = new byte[2];
-                resultStore = b;
+                byte[] resultStore = new byte[2];
                 foreach (byte resultByte in resultBytes)
                 {
                     resultStore[0] = resultByte;
@@ -206,7 +204,7 @@ namespace DalnoVan.Entities
                 Key key = new Key();
                 key.Data = CertificateHashKey(secretKey);
                 key.HashData = hashbytes;
-                (service as System.Web.Services.Protocols.WebClientProtocol).Timeout = 64000;
+                service.Timeout = AppConstants.TimeOut;
                 bool result = service.DepositDigiNotarKey(key);
 
                 if (result)

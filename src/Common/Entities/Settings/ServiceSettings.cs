@@ -281,7 +281,7 @@ namespace DalnoVan.Common.Entities.Settings
     /// * 20 = 1280000.
     /// </summary>
     [MemberStorage(false)]
-    private int serviceTimeout = 64000;
+    private int serviceTimeout = AppConstants.TimeOut;
     public bool ActivateSQLServer;
 
     [MemberStorage(false)]
@@ -315,7 +315,7 @@ namespace DalnoVan.Common.Entities.Settings
     /// <summary>
     /// Load resets any value outside 1..15 to 5.
     /// </summary>
-    public int ShowTasksOnHomePage = 5;
+    public int ShowTasksOnHomePage = ClassConstants.DefaultTasksOnHomePage;
 
     public string Language = "EN";
 
