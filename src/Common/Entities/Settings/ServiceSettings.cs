@@ -150,12 +150,13 @@ namespace DalnoVan.Common.Entities.Settings
     // Track server response or not
     public bool TrackServerResponse;
 
-    /// <summary>
-    /// Runtime flags below are excluded from storage and start at their defaults on every load.
-    /// </summary>
     public string TrackLogsFolder = string.Empty;
 
     // # Plugins Settings
+    /// <summary>
+    /// Plugin readiness flags are not stored, so each plugin must report ready again after every
+    /// service start.
+    /// </summary>
     [MemberStorage(false)]
     public bool PluginsReady; // no need to set to anything at start
     public string PluginDescriptionsFilePath; // will be regenerated if empty
@@ -164,10 +165,6 @@ namespace DalnoVan.Common.Entities.Settings
 
     //re. MAPI
     public bool ActivateMAPI;
-    /// <summary>
-    /// Plugin readiness flags are not stored, so each plugin must report ready again after every
-    /// service start.
-    /// </summary>
     public bool RemoteMAPI; // remote -1, local -0 (default)
     public string RemoteExchangeServer;
     [MemberStorage(false)]
@@ -198,6 +195,9 @@ namespace DalnoVan.Common.Entities.Settings
 
     // Notes: stuff set at runtime
 
+    /// <summary>
+    /// Runtime flags below are excluded from storage and start at their defaults on every load.
+    /// </summary>
     [MemberStorage(false)]
     public bool LogReportsChanged;
 
